@@ -1,0 +1,9 @@
+namespace Fenlalio.CommonLibrary.Entities.Communications
+{
+    public enum CommunicationAddressStateEnum
+    {
+        Pending,
+        Success,
+        Failed
+    }
+}

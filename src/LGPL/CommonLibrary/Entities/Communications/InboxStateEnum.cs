@@ -1,0 +1,10 @@
+namespace Fenlalio.CommonLibrary.Entities.Communications
+{
+    public enum InboxStateEnum
+    {
+        Locked,
+        InProgress,
+        Processed,
+        Failed
+    }
+}
