@@ -76,13 +76,21 @@ namespace Fenlalio.Communication.Library.ConsumerAgent.Tests
         }
 
         [Fact]
+        public void FactoryGivesTheDeployedAgentOfAContentClassAndNullOtherwise()
+        {
+            Assert.IsType<ArchiveConsumerAgent.ArchiveConsumerAgent>(ConsumerAgentFactory.GetConsumerAgent("Archive"));
+            Assert.Null(ConsumerAgentFactory.GetConsumerAgent("NoSuchContent"));
+            Assert.Null(ConsumerAgentFactory.GetConsumerAgent("POTService"));
+        }
+
+        [Fact]
         public void RecipientsAlreadySuccessAreSkippedAndAllSuccessProcessesTheItem()
         {
             var item = NewItem("Archive", 2);
             item.Recipients[0].State = CommunicationAddressStateEnum.Success;
             List<Guid> processed;
 
-            Assert.True(new TestAgent().Process(item, true, out processed));
+            Assert.True(ConsumerAgentFactory.GetConsumerAgent("Archive").Process(item, true, out processed));
 
             Assert.Equal(new[] { item.Recipients[1].GlobalIdentifier }, processed);
             Assert.Equal(InboxStateEnum.Processed, Stored(item).State);
