@@ -33,6 +33,14 @@ namespace Fenlalio.Communication.Library.ConsumerAgent.Tests
             }
         }
 
+        private class UnreachableNotificationWriter : StringWriter
+        {
+            public override void WriteLine(string value)
+            {
+                throw new IOException("notification service unreachable");
+            }
+        }
+
         private static InboxItem NewItem(string contentClassName, int recipientCount)
         {
             var item = new InboxItem { Id = Guid.NewGuid(), ContentClassName = contentClassName, ContentData = "data", CompanyCode = "C1", Priority = 7, State = InboxStateEnum.Locked };
@@ -186,6 +194,19 @@ namespace Fenlalio.Communication.Library.ConsumerAgent.Tests
                     agent.Process(item, false, out processed);
                     Assert.Equal(contentClassName == FenlalioPackage, written.ToString().Contains("System notification from ConsumerAgentTests: [Nextway - Warning] - An inboxitem is in failed state!"));
                 }
+
+                Console.SetOut(new UnreachableNotificationWriter());
+                var failing = NewItem(FenlalioPackage, 1);
+                failing.Recipients[0].State = CommunicationAddressStateEnum.Failed;
+                var failingAgent = new TestAgent();
+                failingAgent.Failing.Add(failing.Recipients[0].GlobalIdentifier);
+                List<Guid> none;
+
+                Assert.False(failingAgent.Process(failing, false, out none));
+
+                Assert.Equal(InboxStateEnum.Failed, Stored(failing).State);
+                Assert.Equal(1, Stored(failing).RetryCounter);
+                Assert.Single(QueueMessages(failing));
             }
             finally
             {

@@ -105,9 +105,16 @@ namespace Fenlalio.Communication.Library.ConsumerAgent
                     requestMessage.MessageSubject = "[Nextway - Warning] - An inboxitem is in failed state!";
                     requestMessage.MessageBody = "<br>We hereby to inform that one reply/envelope sent to a request with inboxitem content: <br><br><b>" + item.ContentData + "</b><br><br> from the Supplier Code: <b>" + item.CompanyCode + "</b>, are with delay problems in the \"Replies Queing System\".<br><br><b>Make sure to solve this issue imediately for security and legal issues mitigation with our clients!</b>";
 
-                    using (var svc = new AdministrationServiceClient())
+                    try
                     {
-                        svc.SendSystemNotification(requestMessage);
+                        using (var svc = new AdministrationServiceClient())
+                        {
+                            svc.SendSystemNotification(requestMessage);
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        //A notification that cannot be sent must not keep the failed item from being requeued and saved
                     }
                 }
 
