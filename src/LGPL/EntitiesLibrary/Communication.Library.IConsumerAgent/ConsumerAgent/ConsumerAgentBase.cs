@@ -84,10 +84,10 @@ namespace Fenlalio.Communication.Library.ConsumerAgent
             }
 
             if (item.Recipients.TrueForAll(rec => rec.State == CommunicationAddressStateEnum.Success))
-                item.State = (InboxStateEnum)Enum.Parse(typeof(InboxStateEnum), InboxStateEnum.Processed.GetHashCode().ToString());
+                item.State = InboxStateEnum.Processed;
             else if (!isAsyncCall || item.RetryCounter >= this.MaxNumberOfRetries)
             {
-                item.State = (InboxStateEnum)Enum.Parse(typeof(InboxStateEnum), InboxStateEnum.Failed.GetHashCode().ToString());
+                item.State = InboxStateEnum.Failed;
 
                 //Send System Notification Service notification of problem
                 if (ConfigurationManager.AppSettings["SystemNotificationEnabled"] != null &&
