@@ -26,43 +26,43 @@ namespace Fenlalio.Communication.Library.ConsumerAgent
                 case "NewRequestInSameProcedure":
                 case "XML.RequestNotification" :
                     consumerAgentClassName = "RequestNotificationConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.MessageConsumerAgent.{0}, Fenlalio.Communication.Library.MessageConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.MessageConsumerAgent.{0}, Fenlalio.Communication.Library.MessageConsumerAgent", consumerAgentClassName));
                     break;
                 case "NextWay.Entities.Marketplace.Tendering.ProcessMessage":
                     consumerAgentClassName = "ProcessMessageConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.MessageConsumerAgent.{0}, Fenlalio.Communication.Library.MessageConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.MessageConsumerAgent.{0}, Fenlalio.Communication.Library.MessageConsumerAgent", consumerAgentClassName));
                     break;
 
                 case "Fenlalio.CommonLibrary.Entities.Vortalreceiver.FenlalioPackage":
                     consumerAgentClassName = "FenlalioPackageConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioReceiverConsumerAgent.{0}, Fenlalio.Communication.Library.FenlalioReceiverConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioReceiverConsumerAgent.{0}, Fenlalio.Communication.Library.FenlalioReceiverConsumerAgent", consumerAgentClassName));
                     break;
                 case "Fenlalio.CommonLibrary.Entities.Vortalreceiver.FenlalioReceipt":
                     consumerAgentClassName = "FenlalioReceiverReceiptConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioReceiverConsumerAgent.{0}, Fenlalio.Communication.Library.FenlalioReceiverConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioReceiverConsumerAgent.{0}, Fenlalio.Communication.Library.FenlalioReceiverConsumerAgent", consumerAgentClassName));
                     break;
                 case "Fenlalio.CommonLibrary.Entities.Vortalreceiver.FenlalioEnvelope":
                     consumerAgentClassName = "FenlalioEnvelopeConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioReceiverConsumerAgent.{0}, Fenlalio.Communication.Library.FenlalioReceiverConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioReceiverConsumerAgent.{0}, Fenlalio.Communication.Library.FenlalioReceiverConsumerAgent", consumerAgentClassName));
                     break;
                 case "Fenlalio.CommonLibrary.Entities.Vortalreceiver.DocumentReceiver":
                     consumerAgentClassName = "DocumentReceiverConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.DocumentReceiverConsumerAgent.{0}, Fenlalio.Communication.Library.DocumentReceiverConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.DocumentReceiverConsumerAgent.{0}, Fenlalio.Communication.Library.DocumentReceiverConsumerAgent", consumerAgentClassName));
                     break;
 
                 case "Fenlalio.CommonLibrary.Entities.Messages.Message":
                     consumerAgentClassName = "FenlalioMessageConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioMessageConsumerAgent.{0}, Fenlalio.Communication.Library.FenlalioMessageConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioMessageConsumerAgent.{0}, Fenlalio.Communication.Library.FenlalioMessageConsumerAgent", consumerAgentClassName));
                     break;
 
                 case "Archive":
                     consumerAgentClassName = "ArchiveConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.ArchiveConsumerAgent.{0}, Fenlalio.Communication.Library.ArchiveConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.ArchiveConsumerAgent.{0}, Fenlalio.Communication.Library.ArchiveConsumerAgent", consumerAgentClassName));
                     break;
 
                 case "NextWay.CommonBusiness.Entities.Events.BusinessEvent":
                     consumerAgentClassName = "EventConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.EventConsumerAgent.{0}, Fenlalio.Communication.Library.EventConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.EventConsumerAgent.{0}, Fenlalio.Communication.Library.EventConsumerAgent", consumerAgentClassName));
                     break;
 
                 case "NextWay.Entities.Marketplace.Tendering.ReplyEnvelope":
@@ -74,24 +74,24 @@ namespace Fenlalio.Communication.Library.ConsumerAgent
                 case "ChangeStateOnSalesContractFromBuyerSide":
                 case "ChangeSalesContractStateToInExecution":
                     consumerAgentClassName = "ContractConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.ContractConsumerAgent.{0}, Fenlalio.Communication.Library.ContractConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.ContractConsumerAgent.{0}, Fenlalio.Communication.Library.ContractConsumerAgent", consumerAgentClassName));
                     break;
                 case "NextWay.Entities.Marketplace.Tendering.ContractInvoice":
                     consumerAgentClassName = "ContractInvoiceConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.ContractConsumerAgent.{0}, Fenlalio.Communication.Library.ContractConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.ContractConsumerAgent.{0}, Fenlalio.Communication.Library.ContractConsumerAgent", consumerAgentClassName));
                     break;
                 case "NextWay.Entities.Marketplace.Tendering.SupplierWarranties":
                     consumerAgentClassName = "SupplierWarrantyConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.ContractConsumerAgent.{0}, Fenlalio.Communication.Library.ContractConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.ContractConsumerAgent.{0}, Fenlalio.Communication.Library.ContractConsumerAgent", consumerAgentClassName));
                     break;
 
                 case "NextWay.Entities.Marketplace.TenderingSupport.ContractExecutionPlan":
                     consumerAgentClassName = "ContractExecutionPlanConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.ContractConsumerAgent.{0}, Fenlalio.Communication.Library.ContractConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.ContractConsumerAgent.{0}, Fenlalio.Communication.Library.ContractConsumerAgent", consumerAgentClassName));
                     break;
                 case "POTService":
                     consumerAgentClassName = "POTServiceConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.POTServiceConsumerAgent.{0}, Fenlalio.Communication.Library.POTServiceConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.POTServiceConsumerAgent.{0}, Fenlalio.Communication.Library.POTServiceConsumerAgent", consumerAgentClassName));
                     break;
 
                 case "Multicast|XML.RequestNotification":
@@ -111,11 +111,11 @@ namespace Fenlalio.Communication.Library.ConsumerAgent
                 case "Multicast|ChangeStateComplexOnOpportunityFromBuyerSideRetro":
                 case "Multicast|MigrationChangeOpportunitiesDossierStateRetro":
                     consumerAgentClassName = "MulticastMessageConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioMessageConsumerAgent.{0}, Fenlalio.Communication.Library.MulticastMessageConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioMessageConsumerAgent.{0}, Fenlalio.Communication.Library.MulticastMessageConsumerAgent", consumerAgentClassName));
                     break;
                 case "Fenlalio.CommonLibrary.Entities.Communications.CustomMailMessage":
                     consumerAgentClassName = "CustomMailMessageConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.CustomMailMessageConsumerAgent.{0}, Fenlalio.Communication.Library.CustomMailMessageConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.CustomMailMessageConsumerAgent.{0}, Fenlalio.Communication.Library.CustomMailMessageConsumerAgent", consumerAgentClassName));
                     break;
                 case "ChangeStateOnOpportunityFromBuyerSide":
                 case "ChangeOpportunityDossierState":
@@ -134,12 +134,12 @@ namespace Fenlalio.Communication.Library.ConsumerAgent
 
                 case "XML.EAuctionNotification":
                     consumerAgentClassName = "EAuctionInvitationConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.EAuctionInvitationConsumerAgent.{0}, Fenlalio.Communication.Library.EAuctionInvitationConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.EAuctionInvitationConsumerAgent.{0}, Fenlalio.Communication.Library.EAuctionInvitationConsumerAgent", consumerAgentClassName));
                     break;
 
                 case "Fenlalio.CommonLibrary.Entities.AppProfiles.ServiceProvisionItem":
                     consumerAgentClassName = "FenlalioServiceConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioServiceConsumerAgent.{0}, Fenlalio.Communication.Library.FenlalioServiceConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioServiceConsumerAgent.{0}, Fenlalio.Communication.Library.FenlalioServiceConsumerAgent", consumerAgentClassName));
                     break;
 
                 case "ContractDocument":
@@ -149,11 +149,11 @@ namespace Fenlalio.Communication.Library.ConsumerAgent
                 case "ProcedureMessage.SendPublicMessageToCommunity":
                 case "ProcedureMessage.GenerateWallEvents": 
                     consumerAgentClassName = "ProcedureMessageEventsConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioMessageConsumerAgent.{0}, Fenlalio.Communication.Library.FenlalioMessageConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.FenlalioMessageConsumerAgent.{0}, Fenlalio.Communication.Library.FenlalioMessageConsumerAgent", consumerAgentClassName));
                     break;
                 case "PublishBiddersRepliesList":
                     consumerAgentClassName = "PublishBiddersRepliesListConsumerAgent";
-                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.MessageConsumerAgent.{0}, Fenlalio.Communication.Library.MessageConsumerAgent", (object)consumerAgentClassName));
+                    itemType = Type.GetType(string.Format("Fenlalio.Communication.Library.MessageConsumerAgent.{0}, Fenlalio.Communication.Library.MessageConsumerAgent", consumerAgentClassName));
                     break;
             }
 
