@@ -94,7 +94,7 @@ namespace Fenlalio.Communication.Library.ConsumerAgent
                     Convert.ToBoolean(ConfigurationManager.AppSettings["SystemNotificationEnabled"]) &&
                     item.ContentClassName == "Fenlalio.CommonLibrary.Entities.Vortalreceiver.FenlalioPackage")
                 {
-                    var requestMessage = new NextWay.Services.Community.Contracts.Administration.SendSystemNotificationRequestMessage(
+                    var requestMessage = new SendSystemNotificationRequestMessage(
                         new RequestMessageInfo
                         {
                             ApplicationName = CommonSettings.ApplicationName,
